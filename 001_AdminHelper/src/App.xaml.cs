@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using BaseLibrary.Util;
 
 namespace AdminHelper
 {

@@ -198,7 +198,7 @@ namespace EvveLia
                 return;
             }
 
-            if (FileAlreadyExists(Path.Combine(path, "temp"), setupFile))
+            if (FileAlreadyExists(Path.Combine(General.GetCommonAppFolder(), "temp"), setupFile))
             {
                 Logger.Info(String.Format("Setup file {0} exists. Not downloading again.", setupFile));
                 Shutdown();

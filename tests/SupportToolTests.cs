@@ -60,9 +60,9 @@ namespace Tests
         }
 
         [Fact]
-        public void ResetToFactoryDefaultMovesTheDatabaseToTheFirstFreeOldName()
+        public void ResetToFactoryDefaultMovesEachDatabaseToTheFirstFreeOldNameAndDeletesTheSettings()
         {
-            var dir = ProductFolder();
+            var dirs = new[] { ProductFolder(), ProductFolder() };
             try
             {
                 Start("ResetToFactoryDefault");
@@ -72,13 +72,16 @@ namespace Tests
                 FindWindow("Done");
                 Click("OK");
                 Assert.True(tool.WaitForExit(30000));
-                Assert.False(File.Exists(Path.Combine(dir, "easyfit.sdf")));
-                Assert.True(File.Exists(Path.Combine(dir, "easyfit_old_2.sdf")));
-                Assert.True(File.Exists(Path.Combine(dir, "easyfit.settings")));
+                foreach (var dir in dirs)
+                {
+                    Assert.False(File.Exists(Path.Combine(dir, "easyfit.sdf")));
+                    Assert.True(File.Exists(Path.Combine(dir, "easyfit_old_2.sdf")));
+                    Assert.False(File.Exists(Path.Combine(dir, "easyfit.settings")));
+                }
             }
             finally
             {
-                Directory.Delete(dir, true);
+                Array.ForEach(dirs, dir => Directory.Delete(dir, true));
             }
         }
 

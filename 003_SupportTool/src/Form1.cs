@@ -94,12 +94,7 @@ namespace SupportTool
                                 if (!File.Exists(newName))
                                 {
                                     File.Move(dbFile, newName);
-                                    MessageBox.Show("Done!", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                                    
-                                    // Returns right after the first rename, so the settings file
-                                    // in that folder and any later folders are left as they are.
-                                    Close();
-                                    return;
+                                    break;
                                 }
                             }
                         }
@@ -111,6 +106,10 @@ namespace SupportTool
                         }
                     }
                 }
+
+                // Only once every product folder is handled is the reset done.
+                MessageBox.Show("Done!", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Close();
             }
             else
             {
@@ -145,6 +144,8 @@ namespace SupportTool
                 "cleanup_tool.exe");
             
             Process cleanUpProcess = new Process();
+            // Raises Exited on the form's thread, which alone may touch its controls.
+            cleanUpProcess.SynchronizingObject = this;
             cleanUpProcess.StartInfo.FileName = cleanUpExe;
             cleanUpProcess.StartInfo.Arguments = @"/q:a /c:""cleanup.exe /p .NET Framework 3.5 /u""";
             // Without EnableRaisingEvents the Exited handler would never fire.
@@ -157,6 +158,7 @@ namespace SupportTool
                 {
                     actionLabel.Text = "Cleanup .NET 3.5 completed. Now removing .NET 3.0..";
                     Process cleanUpProcess2 = new Process();
+                    cleanUpProcess2.SynchronizingObject = this;
                     cleanUpProcess2.StartInfo.FileName = cleanUpExe;
                     cleanUpProcess2.StartInfo.Arguments = @"/q:a /c:""cleanup.exe /p .NET Framework 3.0 /u""";
                     cleanUpProcess2.EnableRaisingEvents = true;
@@ -172,6 +174,7 @@ namespace SupportTool
                         }
 
                         okayButton.Enabled = true;
+                        cleanUpProcess2.Dispose();
                     };
 
                     cleanUpProcess2.Start();
@@ -181,6 +184,7 @@ namespace SupportTool
                     actionLabel.Text = string.Format("An error ocurred during cleanup of .NET 3.5 (code {0})", cleanUpProcess.ExitCode);
                     okayButton.Enabled = true;
                 }
+                cleanUpProcess.Dispose();
             };
             cleanUpProcess.Start();
         }

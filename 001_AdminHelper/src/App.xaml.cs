@@ -14,8 +14,8 @@ namespace AdminHelper
     {
         /// <summary>
         /// Expects "AddToFirewall &lt;program path&gt; &lt;rule name&gt;". The exit code is 0 on
-        /// success and -1 for bad usage. On newer Windows a failed add returns netsh's exit code;
-        /// on XP, codes 1 to 9 say which step failed.
+        /// success, -1 for bad usage and 9 for an exception. On newer Windows a failed add returns
+        /// netsh's exit code; on XP, codes 1 to 7 say which step failed.
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
@@ -33,9 +33,9 @@ namespace AdminHelper
                 Logger.Info("AdminHelper: started with command line " + System.Environment.CommandLine);
 
                 var arx = System.Environment.GetCommandLineArgs();
-                // Index 0 holds the executable path, so a count of 1 means no arguments were
-                // passed.
-                if (arx.Count() == 1)
+                // Index 0 holds the executable path; AddToFirewall needs the program path and the
+                // rule name after it.
+                if (arx.Count() < 4)
                 {
                     Logger.Warning("Invalid use");
                     Stop(-1);
@@ -79,6 +79,7 @@ namespace AdminHelper
             catch (Exception ex)
             {
                 Logger.Warning("AdminHelper: AddToFirewall", ex);
+                Stop(9);
             }
             return false;
         }
@@ -104,23 +105,27 @@ namespace AdminHelper
             // First remove any existing rules 
             ProcessStartInfo myinfo = new System.Diagnostics.ProcessStartInfo("netsh", $"advfirewall firewall delete rule name=\"{text}\" program=\"{exe}\"");
             myinfo.WindowStyle = ProcessWindowStyle.Hidden;
-            Process runproc = System.Diagnostics.Process.Start(myinfo);
-            // The delete must finish before the add starts, or it could remove the new rule. Its
-            // exit code is not checked, so having no earlier rule does not block the add.
-            runproc.WaitForExit();
+            using (Process runproc = System.Diagnostics.Process.Start(myinfo))
+            {
+                // The delete must finish before the add starts, or it could remove the new rule. Its
+                // exit code is not checked, so having no earlier rule does not block the add.
+                runproc.WaitForExit();
+            }
 
             // add an inbound allow rule for the program
             ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("netsh", $"advfirewall firewall add rule name=\"{text}\" dir=in action=allow program=\"{exe}\" enable=yes");
             info.WindowStyle = ProcessWindowStyle.Hidden;
-            Process proc = System.Diagnostics.Process.Start(info);
-            proc.WaitForExit();
-            // A nonzero netsh exit code becomes the helper's own exit code.
-            if (proc.ExitCode != 0)
+            using (Process proc = System.Diagnostics.Process.Start(info))
             {
-                Stop(proc.ExitCode);
-                return false;
+                proc.WaitForExit();
+                // A nonzero netsh exit code becomes the helper's own exit code.
+                if (proc.ExitCode != 0)
+                {
+                    Stop(proc.ExitCode);
+                    return false;
+                }
+                return true;
             }
-            return true;
         }
 
         private bool AddToFirewallXp(string exe, string text)

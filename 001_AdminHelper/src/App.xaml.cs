@@ -21,31 +21,31 @@ namespace AdminHelper
         {
             try
             {
-                var exe = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "BelreTro");
-                if (!File.Exists(exe))
-                    Directory.CreateDirectory(exe);
+                var logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "BelreTro");
+                if (!File.Exists(logFolder))
+                    Directory.CreateDirectory(logFolder);
 
                 // The log is named after this executable, for example AdminHelper.exe gives
                 // AdminHelper.log.
-                Logger.FileName = Path.Combine(exe, AppDomain.CurrentDomain.FriendlyName.Replace(".exe", ".log"));
+                Logger.FileName = Path.Combine(logFolder, AppDomain.CurrentDomain.FriendlyName.Replace(".exe", ".log"));
                 Logger.Open();
                 Logger.LogLevel = Logger.LogLevelEnum.Info;
                 Logger.Info("AdminHelper: started with command line " + System.Environment.CommandLine);
 
-                var arx = System.Environment.GetCommandLineArgs();
+                var commandLineArguments = System.Environment.GetCommandLineArgs();
                 // Index 0 holds the executable path; AddToFirewall needs the program path and the
                 // rule name after it.
-                if (arx.Count() < 4)
+                if (commandLineArguments.Count() < 4)
                 {
                     Logger.Warning("Invalid use");
                     Stop(-1);
                     return;
                 }
-                var command = arx[1];
+                var command = commandLineArguments[1];
                 if (command == "AddToFirewall")
                 {
                     Logger.Info("Request to add to firewall");
-                    if (AddToFirewall(arx[2], arx[3]))
+                    if (AddToFirewall(commandLineArguments[2], commandLineArguments[3]))
                     {
                         Stop(0);
                     }
@@ -63,17 +63,17 @@ namespace AdminHelper
         }
 
 
-        private bool AddToFirewall(string exe, string text)
+        private bool AddToFirewall(string exe, string ruleName)
         {
             try
             {
                 if (IsWindowsVistaOrNewer())
                 {
-                    return AddToFirewallVistaOrNewer(exe, text);
+                    return AddToFirewallVistaOrNewer(exe, ruleName);
                 }
                 else
                 {
-                    return AddToFirewallXp(exe, text);
+                    return AddToFirewallXp(exe, ruleName);
                 }
             }
             catch (Exception ex)
@@ -95,40 +95,40 @@ namespace AdminHelper
             return value == null ? null : value.Replace("\"", string.Empty);
         }
 
-        private bool AddToFirewallVistaOrNewer(string exe, string text)
+        private bool AddToFirewallVistaOrNewer(string exe, string ruleName)
         {
             // The values go inside quoted netsh arguments, so an embedded quote would end the
             // argument early and split it.
             exe = StripQuotes(exe);
-            text = StripQuotes(text);
+            ruleName = StripQuotes(ruleName);
 
             // First remove any existing rules 
-            ProcessStartInfo myinfo = new System.Diagnostics.ProcessStartInfo("netsh", $"advfirewall firewall delete rule name=\"{text}\" program=\"{exe}\"");
-            myinfo.WindowStyle = ProcessWindowStyle.Hidden;
-            using (Process runproc = System.Diagnostics.Process.Start(myinfo))
+            ProcessStartInfo deleteInfo = new System.Diagnostics.ProcessStartInfo("netsh", $"advfirewall firewall delete rule name=\"{ruleName}\" program=\"{exe}\"");
+            deleteInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            using (Process deleteProcess = System.Diagnostics.Process.Start(deleteInfo))
             {
                 // The delete must finish before the add starts, or it could remove the new rule. Its
                 // exit code is not checked, so having no earlier rule does not block the add.
-                runproc.WaitForExit();
+                deleteProcess.WaitForExit();
             }
 
             // add an inbound allow rule for the program
-            ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("netsh", $"advfirewall firewall add rule name=\"{text}\" dir=in action=allow program=\"{exe}\" enable=yes");
-            info.WindowStyle = ProcessWindowStyle.Hidden;
-            using (Process proc = System.Diagnostics.Process.Start(info))
+            ProcessStartInfo addInfo = new System.Diagnostics.ProcessStartInfo("netsh", $"advfirewall firewall add rule name=\"{ruleName}\" dir=in action=allow program=\"{exe}\" enable=yes");
+            addInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            using (Process addProcess = System.Diagnostics.Process.Start(addInfo))
             {
-                proc.WaitForExit();
+                addProcess.WaitForExit();
                 // A nonzero netsh exit code becomes the helper's own exit code.
-                if (proc.ExitCode != 0)
+                if (addProcess.ExitCode != 0)
                 {
-                    Stop(proc.ExitCode);
+                    Stop(addProcess.ExitCode);
                     return false;
                 }
                 return true;
             }
         }
 
-        private bool AddToFirewallXp(string exe, string text)
+        private bool AddToFirewallXp(string exe, string ruleName)
         {
             try
             {
@@ -173,7 +173,7 @@ namespace AdminHelper
                     return false;
                 }
 
-                err = fwmgr.AddApplication(exe, text);
+                err = fwmgr.AddApplication(exe, ruleName);
                 if (err != WindowsXpFirewall.FW_ERROR_CODE.FW_ERR_SUCCESS)
                 {
                     Logger.Warning("Failed to add app to exception list");

@@ -58,8 +58,7 @@ namespace EvveLia
                     return;
                 }
 
-                var appFolderName = commandLineArguments[1];
-                General.AppFolderName = appFolderName;
+                General.AppFolderName = commandLineArguments[1];
 
                 if (String.IsNullOrEmpty(Logger.FileName))
                 {
